@@ -13,8 +13,8 @@ namespace AppServerBridge.Tests
     /// <summary>Runs stubs/AppServer under Mono on a free loopback port and keeps the lines it prints.</summary>
     public sealed class StandInServer : IDisposable
     {
-        public readonly string Port;
-        public readonly List<string> Lines = new List<string>();
+        readonly string Port;
+        readonly List<string> Lines = new List<string>();
         Process process;
 
         public StandInServer()
