@@ -1,6 +1,8 @@
 // Plain stand-in for the application server, a host this machine lacks: it hosts the project's own
 // contract over net.tcp on 127.0.0.1 and computes its answers from each call and its session.
-// Run under Mono: mono AppServer.exe PORT
+// Run under Mono: mono AppServer.exe PORT [DELAY_MS], where DELAY_MS holds back each call after the
+// login, as a slow server does. While a call of a dropped connection is held back, Mono loses any new
+// connection.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -32,7 +34,8 @@ namespace AppServer
     }
 
     // Mono 6.8 answers an exception with a fault that has neither the FaultException's reason nor the
-    // RelatesTo by which the client matches it to its request: this handler sends both.
+    // RelatesTo by which the client matches it to its request: this handler sends both. An error that
+    // no request is behind (a reply to a dropped connection) has no RelatesTo.
     class FaultReplies : IServiceBehavior, IErrorHandler
     {
         public void AddBindingParameters(ServiceDescription service, ServiceHostBase host, Collection<ServiceEndpoint> endpoints, BindingParameterCollection parameters) { }
@@ -52,7 +55,7 @@ namespace AppServer
         public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
         {
             fault = Message.CreateMessage(version, MessageFault.CreateFault(new FaultCode("Sender"), error.Message), null);
-            fault.Headers.RelatesTo = OperationContext.Current.IncomingMessageHeaders.MessageId;
+            fault.Headers.RelatesTo = OperationContext.Current?.IncomingMessageHeaders.MessageId;
         }
     }
 
@@ -60,6 +63,7 @@ namespace AppServer
     public class AppServerService : IAppServerWcfService
     {
         static readonly Dictionary<string, object> Store = new Dictionary<string, object>();
+        static int delay;
 
         string user;
         object company;
@@ -75,6 +79,7 @@ namespace AppServer
         {
             Console.WriteLine("{0} user={1} {2}", operation, user ?? "-", string.Join(" ", args.Select(Show)));
             if (user == null) throw new FaultException(operation + ": the session has not logged in");
+            System.Threading.Thread.Sleep(delay);
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
@@ -202,6 +207,7 @@ namespace AppServer
 
         static void Main(string[] args)
         {
+            if (args.Length > 1) delay = int.Parse(args[1]);
             var host = new ServiceHost(typeof(AppServerService));
             host.Description.Behaviors.Add(new FaultReplies());
             var endpoint = host.AddServiceEndpoint(typeof(IAppServerWcfService), new NetTcpBinding(SecurityMode.None),

@@ -26,12 +26,12 @@ namespace AppServerBridge.Tests
             Start();
         }
 
-        void Start()
+        void Start(int delay = 0)
         {
             var root = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(root, "stubs"))) root = Path.GetDirectoryName(root);
             var exe = Path.Combine(root, "stubs", "AppServer", "bin", "Debug", "net48", "AppServer.exe");
-            process = Process.Start(new ProcessStartInfo("mono", exe + " " + Port) { RedirectStandardOutput = true });
+            process = Process.Start(new ProcessStartInfo("mono", exe + " " + Port + " " + delay) { RedirectStandardOutput = true });
             var listening = new TaskCompletionSource<bool>();
             process.OutputDataReceived += (sender, e) =>
             {
@@ -43,10 +43,10 @@ namespace AppServerBridge.Tests
                 throw new InvalidOperationException("the stand-in server did not start on port " + Port);
         }
 
-        public void Restart()
+        public void Restart(int delay = 0)
         {
             Dispose();
-            Start();
+            Start(delay);
         }
 
         public bool Printed(string line)
