@@ -49,21 +49,22 @@ namespace AppServerBridge
         /// <summary>
         /// Replaces the channel and replays the stored login. It must run only after ProgramLogin
         /// has succeeded once, because otherwise g_data_in is null and the cast inside ProgramLogin
-        /// fails. A result of 1 counts as a login failure and aborts the retry with the server's
-        /// error text.
+        /// fails. A result of 1 (rejected) or 0 (transport failure) counts as a login failure and
+        /// aborts the retry with its error text.
         /// </summary>
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
             // The reply is written back into g_data_out and g_Txterror, so the caller's own
             // earlier login output is not touched.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new COMException(g_Txterror);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) is 1 or 0) throw new COMException(g_Txterror);
 
 
         }
         /// <summary>
-        /// Sends a delta to the provider. After a communication failure or timeout it logs in again
-        /// and retries once; an exception thrown by the retry is not caught here.
+        /// Sends a delta to the provider. After a communication failure it logs in again and retries
+        /// once; an exception thrown by the retry is not caught here. A timeout is reported with the
+        /// re-login message, because the server may have applied the delta already.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -100,14 +101,7 @@ namespace AppServerBridge
 
             catch (TimeoutException ex)
             {
-                InicializaServer();
-
-                object tmpProve = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-
-                if (tmpProve == null) return DBNull.Value;
-
-                return tmpProve;
+                throw new COMException((ex).GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -368,7 +362,7 @@ namespace AppServerBridge
             catch (CommunicationException ex)
             {
                 // A return of 0 here means the transport failed, not that the server answered;
-                // InicializaServer treats only 1 as failure.
+                // InicializaServer treats it as a failed login too.
                 p_data_out = 0;
                 p_txtError = ex.Message;
 
@@ -583,8 +577,9 @@ namespace AppServerBridge
         }
         
         /// <summary>
-        /// Runs SQL. On a communication failure or timeout it logs in again and sends the same
-        /// statement once more. An exception thrown by the retry escapes the catch as it is.
+        /// Runs SQL. On a communication failure it logs in again and sends the same statement once
+        /// more. An exception thrown by the retry escapes the catch as it is. A timeout is reported
+        /// with the re-login message, because the statement may have run already.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -622,12 +617,7 @@ namespace AppServerBridge
 
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] Datos = (object[])pDataIN;
-                object[] Data;
-                int jajaSalu2aux = com.EjecutarSQL(Datos, out Data, out pStError);
-                pDataOUT = Data;
-                return jajaSalu2aux;
+                throw new COMException((ex).GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -737,13 +727,14 @@ namespace AppServerBridge
 
         /// <summary>
         /// Also used by InicializaServer to rebuild a faulted channel. The previous channel is
-        /// replaced without being closed or aborted.
+        /// aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerWcfService>(valueA, valueB).Channel;
         }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace AppServerBridge.Tests
@@ -145,6 +147,21 @@ namespace AppServerBridge.Tests
             Assert.Equal(0, client.Procesar(new object[] { "NOM" }, out object started, out error));
             Assert.NotEmpty(error);
             client.Dispose();
+
+            // A call that times out may have run on the server already: SQL and updates are not sent again.
+            // Both clients log in first, as the stand-in loses a connection made while a dropped call runs.
+            server.Restart(2000);
+            AppServerComClient sql = TimingOut(server), updates = TimingOut(server);
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "INSERT" }, out rows, out error)).Message);
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("Clientes", new object[] { "Ana" }, 0, out _, ref owner)).Message);
+        }
+
+        static AppServerComClient TimingOut(StandInServer server)
+        {
+            var client = server.LoggedIn("ana");
+            var channel = (IContextChannel)typeof(AppServerComClient).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+            return client;
         }
     }
 }
