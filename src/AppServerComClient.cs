@@ -71,14 +71,14 @@ namespace AppServerBridge
 
             try
             {
-                object tmpProve = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
 
                 // COM clients get DBNull instead of a null reference when the server returns
                 // nothing.
-                if (tmpProve == null) return DBNull.Value;
+                if (result == null) return DBNull.Value;
 
-                return tmpProve;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -91,12 +91,12 @@ namespace AppServerBridge
                 // server before the channel failed, the updates may be applied twice.
                 InicializaServer();
 
-                object tmpProve = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
 
-                if (tmpProve == null) return DBNull.Value;
+                if (result == null) return DBNull.Value;
 
-                return tmpProve;
+                return result;
             }
 
             catch (TimeoutException ex)
@@ -129,11 +129,11 @@ namespace AppServerBridge
 
             try
             {
-                object tmpProve = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
 
                 Params = "";
 
-                return tmpProve;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -145,22 +145,22 @@ namespace AppServerBridge
 
                 InicializaServer();
 
-                object tmpProve = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
 
                 Params = "";
 
-                return tmpProve;
+                return result;
             }
 
             catch (TimeoutException ex)
             {
                 InicializaServer();
 
-                object tmpProve = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
 
                 Params = "";
 
-                return tmpProve;
+                return result;
             }
             catch (Exception ex)
             {
@@ -347,11 +347,11 @@ namespace AppServerBridge
                 object[] prog = (object[])p_data_in;
                 object[] datos;
 
-                int tmpEntero = com.ProgramLogin(prog, out datos, out p_txtError);
+                int result = com.ProgramLogin(prog, out datos, out p_txtError);
 
                 p_data_out = datos;
 
-                return tmpEntero;
+                return result;
             }
             catch (FaultException ex)
             {     // manejar error de negocio  
@@ -395,10 +395,10 @@ namespace AppServerBridge
 
             try
             {
-                object[] ObjaptmpProve;
-                int melixXD = com.Generic(Datos, out ObjaptmpProve);
-                pDataOUT = ObjaptmpProve;
-                return melixXD;
+                object[] dataOut;
+                int result = com.Generic(Datos, out dataOut);
+                pDataOUT = dataOut;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -491,9 +491,9 @@ namespace AppServerBridge
             try
             {
                 object[] tmpArr = (object[])pArrPrograma;
-                object[] ObjaptmpProve;
-                com.BuscarPathProgramaArreglo(tmpArr, pStParams, pStTipUsua, pStCodUsua, out ObjaptmpProve);
-                pDataOUT = ObjaptmpProve;
+                object[] dataOut;
+                com.BuscarPathProgramaArreglo(tmpArr, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }
             catch (FaultException ex)
             {
@@ -523,9 +523,7 @@ namespace AppServerBridge
             {
                 object[] Datos = (object[])pDataIN;
 
-                int aux = com.GenerarRMT(Datos);
-
-                return aux;
+                return com.GenerarRMT(Datos);
             }
             catch (FaultException ex)
             {
@@ -588,11 +586,11 @@ namespace AppServerBridge
                 object[] Datos = (object[])pDataIN;
                 object[] Data;
 
-                int jajaSalu2aux = com.EjecutarSQL(Datos, out Data, out pStError);
+                int result = com.EjecutarSQL(Datos, out Data, out pStError);
 
                 pDataOUT = Data;
 
-                return jajaSalu2aux;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -608,11 +606,11 @@ namespace AppServerBridge
                 // this block.
                 object[] Datos = (object[])pDataIN;
                 object[] Data;
-                int jajaSalu2aux = com.EjecutarSQL(Datos, out Data, out pStError);
+                int result = com.EjecutarSQL(Datos, out Data, out pStError);
 
                 pDataOUT = Data;
 
-                return jajaSalu2aux;
+                return result;
             }
 
             catch (TimeoutException ex)
@@ -636,11 +634,11 @@ namespace AppServerBridge
                 object[] param = (object[])pDataIn;
                 object[] datos;
 
-                int jajaSalu2aux = com.Procesar(param, out datos, out pStError);
+                int result = com.Procesar(param, out datos, out pStError);
 
                 pDataOut = datos;
 
-                return jajaSalu2aux;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -680,11 +678,11 @@ namespace AppServerBridge
                 object[] param = (object[])pDataIn;
                 object[] datos;
 
-                int jajaSalu2aux = com.Progreso(param, out datos, out pStError);
+                int result = com.Progreso(param, out datos, out pStError);
 
                 pDataOut = datos;
 
-                return jajaSalu2aux;
+                return result;
             }
             catch (FaultException ex)
             {
@@ -698,11 +696,11 @@ namespace AppServerBridge
                 object[] param = (object[])pDataIn;
                 object[] datos;
 
-                int jajaSalu2aux = com.Progreso(param, out datos, out pStError);
+                int result = com.Progreso(param, out datos, out pStError);
 
                 pDataOut = datos;
 
-                return jajaSalu2aux;
+                return result;
 
             }
 
@@ -712,11 +710,11 @@ namespace AppServerBridge
                 object[] param = (object[])pDataIn;
                 object[] datos;
 
-                int jajaSalu2aux = com.Progreso(param, out datos, out pStError);
+                int result = com.Progreso(param, out datos, out pStError);
 
                 pDataOut = datos;
 
-                return jajaSalu2aux;
+                return result;
 
             }
             catch (Exception ex)
