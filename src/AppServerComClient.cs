@@ -37,8 +37,8 @@ namespace AppServerBridge
         /// Endpoint values from the last Set_Appserver call, kept so a reconnect can build an
         /// identical channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// User-facing text put after the exception type name when a timeout or lost connection is
@@ -54,7 +54,7 @@ namespace AppServerBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // The reply is written back into g_data_out and g_Txterror, so the caller's own
             // earlier login output is not touched.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) is 1 or 0) throw new COMException(g_Txterror);
@@ -727,13 +727,13 @@ namespace AppServerBridge
         /// Also used by InicializaServer to rebuild a faulted channel. The previous channel is
         /// aborted before it is replaced.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerWcfService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<AppServerBridge.ServiceReference.IAppServerWcfService>(host, port).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

@@ -17,7 +17,7 @@ namespace AppServerBridge
         /// <summary>
         /// Must be called before any other member, because it creates the channel they use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// The return value is the server's status. A transport failure gives 0 with the reason in
